@@ -91,7 +91,7 @@ namespace NetSqlBulk
         {
             BatchSize = 100000;
             BulkCopyTimeout = 30;
-            FieldTerminator = @"/t";
+            FieldTerminator = "\t";
             FieldCount = 0;
             KeepIdentity = false;
         }

@@ -93,13 +93,13 @@ namespace SqlServerStub
                         Send(stream, reply.ToArray());
                     }
                 }
-                catch (Exception e) when (!(e is IOException))
-                {
-                    Console.Error.WriteLine("SQL Server stand-in: " + e.Message);
-                }
                 catch (IOException)
                 {
                     // The client has closed the connection.
+                }
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine("SQL Server stand-in: " + e.Message);
                 }
             }
         }
@@ -214,10 +214,11 @@ namespace SqlServerStub
                 List<Column> columns = ReadColumns(database, table);
                 string path = TablePath(database, table);
                 int identity = columns.FindIndex(c => c.Identity);
-                long nextId = File.ReadLines(path).Skip(1).Select(l => l.Split('\t'))
-                    .Where(f => identity >= 0 && f.Length > identity && f[identity] != "NULL")
+                string content = File.ReadAllText(path);
+                long nextId = content.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(l => l.Split('\t'))
+                    .Where(f => identity >= 0 && f[identity] != "NULL")
                     .Select(f => long.Parse(f[identity])).DefaultIfEmpty(0).Max() + 1;
-                StringBuilder text = new StringBuilder(File.ReadAllText(path).EndsWith("\n") ? "" : "\n");
+                StringBuilder text = new StringBuilder(content.EndsWith("\n") ? "" : "\n");
                 foreach (string[] row in rows)
                 {
                     text.AppendLine(string.Join("\t", columns.Select(c =>

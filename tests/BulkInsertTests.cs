@@ -88,7 +88,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ReaderThrowsPastTheEndOfAShortLine()
+        public void ReaderThrowsPastTheEndOfAShortLineAndGivesItsStrings()
         {
             string file = Path.Combine(DataFolder, "short.txt");
             File.WriteAllText(file, "a,b\n");
@@ -97,6 +97,10 @@ namespace Tests
                 Assert.True(reader.Read());
                 Assert.Equal("b", reader.GetValue(1));
                 Assert.Throws<IndexOutOfRangeException>(() => reader.GetValue(2));
+                object[] values = { "x", "y", "z", "w" };
+                Assert.Equal(2, reader.GetValues(values));
+                Assert.Equal(new object[] { "a", "b", "z", "w" }, values);
+                Assert.Equal(typeof(string), reader.GetFieldType(0));
             }
         }
     }

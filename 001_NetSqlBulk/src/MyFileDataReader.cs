@@ -142,9 +142,11 @@ namespace NetSqlBulk
 
         public int GetValues(object[] values)
         {
-            Fill(ref values);
-            Array.Copy(values, Values2, FieldCount);
-            return FieldCount;
+            // Fills the caller's array with the current row's fields, as far as it, the line and
+            // FieldCount all reach, and returns how many were copied.
+            int count = Math.Min(Math.Min(values.Length, FieldCount), Values2.Length);
+            Array.Copy(Values2, values, count);
+            return count;
         }
 
 
@@ -176,7 +178,7 @@ namespace NetSqlBulk
 
         public Type GetFieldType(int i)
         {
-            return (Type)this[i];
+            return typeof(String);
         }
 
 
@@ -207,7 +209,8 @@ namespace NetSqlBulk
 
         public Boolean IsDBNull(int i)
         {
-            return this[i] is System.DBNull;
+            // An empty field is null here, not DBNull.
+            return this[i] == null;
         }
 
         public int GetOrdinal(string name)

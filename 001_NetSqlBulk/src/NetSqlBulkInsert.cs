@@ -39,7 +39,7 @@ namespace NetSqlBulk
                 }
                 catch (System.Exception ex)
                 {
-
+                    bulkCopy.Close();
                     throw ex;
                 }
 

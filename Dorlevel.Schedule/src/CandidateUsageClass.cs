@@ -66,9 +66,9 @@ namespace Dorlevel.Schedule
 		/// <summary>
 		/// Document candidate; CandidateJob, CandidateJobOperation and UsedProduct stay null.
 		/// </summary>
-		public CandidateUsageClass(ICandidateDocument CanDocItem)
+		public CandidateUsageClass(ICandidateDocument pCandidateDocument)
 		{
-			CandidateDocument = CanDocItem;
+			CandidateDocument = pCandidateDocument;
 			CandidateType = TCandidateType.ctDocument;
 			Used = false;
 			UsedQuantity = 0;

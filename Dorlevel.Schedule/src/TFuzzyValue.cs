@@ -31,7 +31,7 @@ namespace Dorlevel.Schedule
 		public double CalculateFuzzyValue(TFuzzyFunctionType FunctionType, long Value)
 		{
 			// Any function type other than less-than or greater-than yields 0.
-			double fvfResult = 0;
+			double Result = 0;
 			switch (FunctionType)
 			{
 				case TFuzzyFunctionType.fftLessThan:
@@ -41,11 +41,11 @@ namespace Dorlevel.Schedule
 						// Falls from AlfaUpper at Lower to AlfaLower at Upper; for example, Lower
 						// 0, Upper 10, AlfaLower 0.2, AlfaUpper 1 and Value 4 give 0.2 + 0.8 * 0.6
 						// = 0.68.
-						fvfResult =  AlfaLower + ((AlfaUpper - AlfaLower)*((double) ((Upper - Value))/(Upper - Lower)));
+						Result =  AlfaLower + ((AlfaUpper - AlfaLower)*((double) ((Upper - Value))/(Upper - Lower)));
 					}
 					else
 					{
-						fvfResult =  Alfa;
+						Result =  Alfa;
 					}
 					break;
 				case TFuzzyFunctionType.fftGreaterThan:
@@ -53,16 +53,16 @@ namespace Dorlevel.Schedule
 					{
 						// Rises from AlfaLower at Lower to AlfaUpper at Upper, the mirror of the
 						// less-than case.
-						fvfResult = AlfaLower + ((AlfaUpper - AlfaLower)*((double) ((Value - Lower))/(Upper - Lower)));
+						Result = AlfaLower + ((AlfaUpper - AlfaLower)*((double) ((Value - Lower))/(Upper - Lower)));
 					}
 					else
 					{
-						fvfResult = Alfa;
+						Result = Alfa;
 					}
 					break;
 			}
 
-			return fvfResult;
+			return Result;
 		}
 	}
 

@@ -16,19 +16,19 @@ namespace NetSqlBulk
     public class MyFileDataReader : IDataReader, System.IDisposable
     {
         private int fFieldCount;
-        protected object[] Values2;        
+        protected object[] CurrentValues;        
         protected StreamReader Stream { get; set; }
         protected bool Eof { get; set; }
         protected string CurrentRecord { get; set; }
         protected int CurrentIndex { get; set; }
         protected string[] FieldTerminator { get; set; }
 
-        public MyFileDataReader(string pFileName,string pFieldTerminator,int pfieldCount)
+        public MyFileDataReader(string pFileName,string pFieldTerminator,int pFieldCount)
         {
             // The reported column count comes from here, not from each line. Extra fields on a
             // line are ignored. A line with fewer fields makes index access past its end throw
             // IndexOutOfRangeException.
-            fFieldCount = pfieldCount;            
+            fFieldCount = pFieldCount;            
             // A one-element array is used because the string overload of Split matches a
             // multi-character separator as a whole.
             FieldTerminator = new String[1];
@@ -38,7 +38,7 @@ namespace NetSqlBulk
             // UTF-8 is the fallback. A byte order mark switches the encoding and is not read into
             // the first field.
             this.Stream = new System.IO.StreamReader(pFileName, System.Text.Encoding.UTF8, true);
-            Values2 = new object[fFieldCount];         
+            CurrentValues = new object[fFieldCount];         
         }
 
        
@@ -46,7 +46,7 @@ namespace NetSqlBulk
         public void Close()
         {
             Array.Clear(FieldTerminator, 0, FieldTerminator.Length);
-            Array.Clear(Values2, 0, Values2.Length);
+            Array.Clear(CurrentValues, 0, CurrentValues.Length);
             Stream.Close();
             Stream.Dispose();
         }        
@@ -82,7 +82,7 @@ namespace NetSqlBulk
             if (!Eof)
             {
                 // None keeps empty fields so positions stay aligned: "a,,c" gives ["a", "", "c"].
-                Values2 = CurrentRecord.Split(FieldTerminator, StringSplitOptions.None);
+                CurrentValues = CurrentRecord.Split(FieldTerminator, StringSplitOptions.None);
                 CurrentIndex++;
             }
             return !Eof;
@@ -125,18 +125,18 @@ namespace NetSqlBulk
         public string GetName(int i)
         {
             // Returns the current row's value at i, not a column header.
-            return Values2[i].ToString();
+            return CurrentValues[i].ToString();
         }
 
         public string GetString(int i)
         {
-            return Values2[i].ToString();
+            return CurrentValues[i].ToString();
         }
 
         public object GetValue(int i)
         {
             // An empty field comes back as null; every other field is its string.
-            if ("".Equals(Values2[i])) return null; else return Values2[i];
+            if ("".Equals(CurrentValues[i])) return null; else return CurrentValues[i];
         }
 
 
@@ -144,8 +144,8 @@ namespace NetSqlBulk
         {
             // Fills the caller's array with the current row's fields, as far as it, the line and
             // FieldCount all reach, and returns how many were copied.
-            int count = Math.Min(Math.Min(values.Length, FieldCount), Values2.Length);
-            Array.Copy(Values2, values, count);
+            int count = Math.Min(Math.Min(values.Length, FieldCount), CurrentValues.Length);
+            Array.Copy(CurrentValues, values, count);
             return count;
         }
 
@@ -154,7 +154,7 @@ namespace NetSqlBulk
         {
             get
             {
-                if ("".Equals(Values2[i])) return null; else return Values2[i];
+                if ("".Equals(CurrentValues[i])) return null; else return CurrentValues[i];
             }
 
         }

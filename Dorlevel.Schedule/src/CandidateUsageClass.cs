@@ -29,7 +29,7 @@ namespace Dorlevel.Schedule
 		{
 			// Clamped at zero so over-use never yields a negative remainder; for example, Quantity
 			// 5 and UsedQuantity 7 give 0.
-			get { return Math.Max((double) (Quantity - UsedQuantity), (double) 0); }
+			get { return Math.Max(Quantity - UsedQuantity, 0); }
 		}
 		public string MachineCode
 		{

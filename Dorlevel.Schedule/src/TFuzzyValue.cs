@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 
-using System.Linq;
-
 
 
 namespace Dorlevel.Schedule
@@ -41,7 +39,7 @@ namespace Dorlevel.Schedule
 						// Falls from AlfaUpper at Lower to AlfaLower at Upper; for example, Lower
 						// 0, Upper 10, AlfaLower 0.2, AlfaUpper 1 and Value 4 give 0.2 + 0.8 * 0.6
 						// = 0.68.
-						Result =  AlfaLower + ((AlfaUpper - AlfaLower)*((double) ((Upper - Value))/(Upper - Lower)));
+						Result =  AlfaLower + ((AlfaUpper - AlfaLower)*((double)(Upper - Value)/(Upper - Lower)));
 					}
 					else
 					{
@@ -53,7 +51,7 @@ namespace Dorlevel.Schedule
 					{
 						// Rises from AlfaLower at Lower to AlfaUpper at Upper, the mirror of the
 						// less-than case.
-						Result = AlfaLower + ((AlfaUpper - AlfaLower)*((double) ((Value - Lower))/(Upper - Lower)));
+						Result = AlfaLower + ((AlfaUpper - AlfaLower)*((double)(Value - Lower)/(Upper - Lower)));
 					}
 					else
 					{
@@ -114,9 +112,9 @@ namespace Dorlevel.Schedule
 			// goes to the earlier band.
 			for (int I = 0; I < FuzzyParams.Count; I++)
 			{
-				FuzzyParameter Param = (FuzzyParameter) FuzzyParams.ElementAt(I);
+				FuzzyParameter Param = FuzzyParams[I];
 				// If no band contains Query, Value keeps its previous result and is not reset.
-				if (Query >= Param.Lower & Query <= Param.Upper)
+				if (Query >= Param.Lower && Query <= Param.Upper)
 				{
 					switch (FuzzyValueFor)
 					{

@@ -18,7 +18,7 @@ namespace NetSqlBulk
 
                 // With KeepIdentity, identity values from the file are written as-is; otherwise
                 // the server generates them.
-                if (!(Options.KeepIdentity))
+                if (!Options.KeepIdentity)
                 {
                     bulkCopy = new SqlBulkCopy(BuildConnectionString(Options));
                 }
